@@ -24,7 +24,7 @@ namespace LicenseReader
         /// </summary>
         public const ushort MEMCELL_DEVID = 0x01;
 
-        /* /* Registry Cell 0x31, Device/Software Identifier, stores Key ID */
+        /* Registry Cell 0x31, Device/Software Identifier, stores Key ID */
         public const ushort MEMCELL_TMSTYPE = 0x31;
 
         /* Registry Cell 0x10, Slave name */
