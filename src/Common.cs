@@ -137,13 +137,12 @@ namespace LicenseReader
         public static int readHexData(string thisString, ref ushort OutData)
         {
             int i = 0;
-            char[] cval = new char[1];
             for (; i < thisString.Length; i++)
             {
-                cval = thisString.ToCharArray(i, 1);
-                if (cval[0] < '0' || cval[0] > '9')
+                char cval = thisString[i];
+                if (cval < '0' || cval > '9')
                 {
-                    if (cval[0] < 'A' || (cval[0] > 'F' && cval[0] < 'a') || cval[0] > 'f')
+                    if (cval < 'A' || (cval > 'F' && cval < 'a') || cval > 'f')
                         return -1;
                 }
             }
